@@ -113,7 +113,7 @@ namespace Mix2WinNextInstaller
                     FS2.Close();
 
                     StreamWriter tw2 = new StreamWriter(filename, true, System.Text.Encoding.ASCII);
-                    tw2.WriteLine("DATE\tTIME\tMODULE\tFUNCTION\tMESSAGETYPE\tERROR DESCRIPTION");
+                    tw2.WriteLine("DATE\tMODULE\tFUNCTION\tMESSAGETYPE\tERROR DESCRIPTION");
                     tw2.Close();
                 }
                 return true;
