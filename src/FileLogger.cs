@@ -23,6 +23,7 @@ namespace Mix2WinNextInstaller
 		/// </summary>
 		private const Int64 MAXSIZE = 5000000;
 		private const Int32 maxFile = 5;
+		private static bool rollingBack = false;
         public static void Write(string functionName, Int32 messageType, string errDesc)
 		{
             string installPath = @"C:\";
@@ -41,7 +42,7 @@ namespace Mix2WinNextInstaller
 				
 				if (doWrite)
 				{
-                    StreamWriter TW = new System.IO.StreamWriter(filename, true, System.Text.Encoding.ASCII);
+                    using StreamWriter TW = new System.IO.StreamWriter(filename, true, System.Text.Encoding.ASCII);
 
                     // Columns follow the header: DATE, MODULE, FUNCTION, MESSAGETYPE, ERROR
                     // DESCRIPTION.
@@ -74,7 +75,7 @@ namespace Mix2WinNextInstaller
 					FileStream FS2 = File.Create(filename);
 					FS2.Close();
 
-                    StreamWriter tw2 = new StreamWriter(filename, true, System.Text.Encoding.ASCII);
+                    using StreamWriter tw2 = new StreamWriter(filename, true, System.Text.Encoding.ASCII);
                     tw2.WriteLine("DATE\tMODULE\tFUNCTION\tMESSAGETYPE\tERROR DESCRIPTION");
 					tw2.Close();
 				}
@@ -102,17 +103,19 @@ namespace Mix2WinNextInstaller
                 FileInfo fInfo = new FileInfo(filename);
                 long fileSizeInBytes = fInfo.Length;
 
-                if (fileSizeInBytes > MAXSIZE)
+                if (fileSizeInBytes > MAXSIZE && !rollingBack)
                 {
                     // This must run first so .1 is free, because File.Move throws if the target
-                    // exists.
+                    // exists. A failure it logs goes to the current file, with no second rotation.
+                    rollingBack = true;
                     RollbackFiles(installPath);
+                    rollingBack = false;
                     // After RollbackFiles, the rolled back file will have an increasing serial number
                     File.Move(filename, filename + ".1");
                     FileStream FS2 = File.Create(filename);
                     FS2.Close();
 
-                    StreamWriter tw2 = new StreamWriter(filename, true, System.Text.Encoding.ASCII);
+                    using StreamWriter tw2 = new StreamWriter(filename, true, System.Text.Encoding.ASCII);
                     tw2.WriteLine("DATE\tMODULE\tFUNCTION\tMESSAGETYPE\tERROR DESCRIPTION");
                     tw2.Close();
                 }

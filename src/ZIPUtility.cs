@@ -58,7 +58,7 @@ namespace Mix2WinNextInstaller
 			try
 			{
 
-                ZipFile zf = new ZipFile(file);
+                using ZipFile zf = new ZipFile(file);
 				IEnumerator enumZipFile = zf.GetEnumerator();
 				ZipEntry ze;
 				while (enumZipFile.MoveNext())
@@ -103,8 +103,9 @@ namespace Mix2WinNextInstaller
 					// archive.
 					if (theEntry.Name.ToLower() == FileName.ToLower())
 					{
+						// Size is negative when the archive stores it after the data.
 						long size = theEntry.Size;
-						byte[] data = new byte[size];
+						byte[] data = new byte[size < 0 ? 4096 : size];
 						while (true)
 						{
 							// Read can return fewer bytes than asked, so keep reading until it

@@ -67,6 +67,25 @@ namespace Mix2WinNextInstaller
 		}
 
 		[Fact]
+		public void Write_BackupMoveFails_LogsErrorAndStillRotates()
+		{
+			using (FileStream big = File.Create(LogFile))
+			{
+				big.SetLength(5000001);
+			}
+			// A folder named .5 is not deleted, so moving .4 onto it fails.
+			File.WriteAllText(LogFile + ".4", "backup4");
+			Directory.CreateDirectory(LogFile + ".5");
+
+			FileLogger.Write("Install", 1, "after rotation");
+
+			Assert.Contains("\tM2WNInstallation\tLogDetails:RollbackFiles\t0\t", File.ReadAllText(LogFile + ".1"));
+			string[] lines = File.ReadAllLines(LogFile);
+			Assert.Equal(2, lines.Length);
+			Assert.EndsWith("\tInstall\t1\tafter rotation", lines[1]);
+		}
+
+		[Fact]
 		public void CheckLogFileSize_MissingLog_ReturnsFalse()
 		{
 			Assert.False(FileLogger.CheckLogFileSize(@"C:\"));

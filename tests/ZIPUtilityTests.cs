@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ICSharpCode.SharpZipLib.Zip;
 using Xunit;
 
 namespace Mix2WinNextInstaller
@@ -32,6 +33,8 @@ namespace Mix2WinNextInstaller
 			string zip = MakeZip();
 
 			Assert.Equal("a.txt,sub/b.txt", ZIPUtility.GetUnZippedFileNames(zip));
+			// The archive is closed again: nothing else holds it open.
+			File.Open(zip, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
 			Assert.Equal("", ZIPUtility.GetUnZippedFileNames(Path.Combine(tempFolder, "missing.zip")));
 		}
 
@@ -76,6 +79,27 @@ namespace Mix2WinNextInstaller
 				Assert.Equal("bravo!", new StreamReader(stream).ReadToEnd());
 			}
 			Assert.Null(ZIPUtility.GetZipStream(zip, "c.txt", Password));
+		}
+
+		// A stream that can't seek makes ZipOutputStream write entries whose size follows their data.
+		private class UnseekableStream : MemoryStream
+		{
+			public override bool CanSeek => false;
+		}
+
+		[Fact]
+		public void GetZipStream_EntryOfUnknownSize_IsRead()
+		{
+			string zip = Path.Combine(tempFolder, "stream.zip");
+			UnseekableStream buffer = new UnseekableStream();
+			using (ZipOutputStream zipStream = new ZipOutputStream(buffer))
+			{
+				zipStream.PutNextEntry(new ZipEntry("c.txt"));
+				zipStream.Write(new byte[] { 99, 104, 97, 114, 108, 105, 101 }, 0, 7);
+			}
+			File.WriteAllBytes(zip, buffer.ToArray());
+
+			Assert.Equal("charlie", new StreamReader(ZIPUtility.GetZipStream(zip, "c.txt", null)).ReadToEnd());
 		}
 	}
 }
