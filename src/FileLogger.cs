@@ -46,7 +46,7 @@ namespace Mix2WinNextInstaller
 
                     // Columns follow the header: DATE, MODULE, FUNCTION, MESSAGETYPE, ERROR
                     // DESCRIPTION.
-                    TW.WriteLine(System.DateTime.Now.ToString() + "\t" + "M2WNInstallation" + "\t" + functionName + "\t" + messageType + "\t" + errDesc);
+                    TW.WriteLine(System.DateTime.Now.ToString() + "\t" + Module + "\t" + functionName + "\t" + messageType + "\t" + errDesc);
 					TW.Close();
 				}
 			}
