@@ -50,9 +50,8 @@ namespace Mix2WinNextInstaller
 					TW.Close();
 				}
 			}
-			catch(Exception e)
+			catch(Exception)
 			{
-                e.Message.ToString();
 				// Intentionally caught here, and ignored later
 			}
 		}
@@ -82,9 +81,8 @@ namespace Mix2WinNextInstaller
 				return true;
 
 			}
-			catch (Exception e)
+			catch (Exception)
 			{
-                e.Message.ToString();
 				return false;
 			}
 
@@ -122,9 +120,8 @@ namespace Mix2WinNextInstaller
                 return true;
 
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                e.Message.ToString();
                 return false;
             }
         }
@@ -158,7 +155,7 @@ namespace Mix2WinNextInstaller
             }
             catch (Exception ex)
             {
-                Write("LogDetails:RollbackFiles", ERROR, ex.Message.ToString());
+                Write("LogDetails:RollbackFiles", ERROR, ex.Message);
             }
         }
 	}
